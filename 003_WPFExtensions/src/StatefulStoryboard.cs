@@ -99,13 +99,7 @@ namespace WPF.Extensions
         /// </summary>
         public FrameworkElement Target
         {
-            get
-            {
-                object e = GetValue(TargetProperty);
-                if (e != null)
-                    return e as FrameworkElement;
-                return null;
-            }
+            get { return GetValue(TargetProperty) as FrameworkElement; }
             set { SetValue(TargetProperty, value); }
         }
 
