@@ -139,7 +139,7 @@ namespace WPF.Extensions
             stateNames = new ObservableCollection<string>();
             stateTransitions = new ObservableCollection<ValidStateTransitionFrom>();
             children = new ObservableCollection<Storyboard>();
-            children.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(children_CollectionChanged);
+            children.CollectionChanged += children_CollectionChanged;
         }
 
         private void children_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
