@@ -172,10 +172,10 @@ namespace WPF.Extensions
 
         private bool ContainsState(string state)
         {
-            IEnumerable<Storyboard> tmp = from s in children
-                                          where GetStateName(s) == state
-                                          select s;
-            return tmp.Count() > 0;
+            IEnumerable<Storyboard> matches = from s in children
+                                              where GetStateName(s) == state
+                                              select s;
+            return matches.Count() > 0;
         }
 
         /// <summary>
@@ -183,10 +183,10 @@ namespace WPF.Extensions
         /// </summary>
         private Storyboard GetState(string state)
         {
-            IEnumerable<Storyboard> tmp = from s in children
-                                          where GetStateName(s) == state
-                                          select s;
-            return tmp.FirstOrDefault<Storyboard>();
+            IEnumerable<Storyboard> matches = from s in children
+                                              where GetStateName(s) == state
+                                              select s;
+            return matches.FirstOrDefault();
         }
 
         private Storyboard GetInitialState()
@@ -319,9 +319,9 @@ namespace WPF.Extensions
         {
         	// Copied to a local so a handler removed between the check and the call cannot cause a
         	// null call.
-        	PropertyChangedEventHandler tmp = PropertyChanged;
-        	if (tmp != null)
-        		tmp(this, new PropertyChangedEventArgs(propertyName));
+        	PropertyChangedEventHandler handler = PropertyChanged;
+        	if (handler != null)
+        		handler(this, new PropertyChangedEventArgs(propertyName));
         }        
 	}
 }
